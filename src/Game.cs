@@ -240,7 +240,7 @@ public class Game : MonoBehaviour
         setLeftNo(leftNo);
 
         setUI();
-
+        endTileId = Mathf.Round(2 * GameObject.Find("end_line").transform.position.y / tile_w);
 
         InputManager.setLayerMask("playing");
 
@@ -530,6 +530,7 @@ public class Game : MonoBehaviour
         tile_top = 2;
 
         isShare = false;
+        setPassNo(0);
 
         initProps();
         endTiles.Clear();
@@ -543,6 +544,7 @@ public class Game : MonoBehaviour
 
     public void continuse()
     {
+        state = States.playing;
         showTiles(0.5f, 1f);
         for (int i = 0; i < 3; i++)
         {
@@ -1181,7 +1183,7 @@ public class Game : MonoBehaviour
 
     int getStartNo()
     {
-        return 0;
+        return 1;
     }
 
     /// <summary>
@@ -3406,7 +3408,7 @@ public class Game : MonoBehaviour
     {
     }
 
-    float showEndItem(bool show = true)
+    public float showEndItem(bool show = true)
     {
         endBc.SetActive(true);
         bcSca(2f, 1.5f);
