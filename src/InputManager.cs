@@ -18,6 +18,7 @@ public class InputManager : MonoBehaviour
     void Awake()
     {
         instance = this;
+        unlock_time = 0f;
         isIpad = (float)Screen.height / Screen.width < 1.5f;
     }
 
@@ -55,9 +56,12 @@ public class InputManager : MonoBehaviour
         return Camera.main.orthographicSize * 2f;
     }
 
+    /// <summary>
+    /// Hides that panel of the end menu, found even while the screenshot has its menu hidden.
+    /// </summary>
     public void hideMyAd(string name)
     {
-        GameObject.Find(name).SetActive(false);
+        Game.instance.endBc.transform.Find("passMenu/" + name).gameObject.SetActive(false);
     }
 
     /// <summary>
