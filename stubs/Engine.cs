@@ -134,10 +134,8 @@ namespace UnityEngine
         public static void Touch(Vector2 screenPoint)
         {
             Input.mousePosition = screenPoint;
-            Input.mouseDown = Input.mouseHeld = true;
-            Input.keysDown.Add(KeyCode.Mouse0);
+            Input.mouseDown = true;
             Frame();
-            Input.mouseHeld = false;
         }
 
         public static void Press(KeyCode key)
@@ -302,7 +300,7 @@ namespace UnityEngine
         {
             foreach (Coroutine co in coroutines)
             {
-                if (co.owner == owner && (name == null || co.methodName == name))
+                if (co.owner == owner && co.methodName == name)
                 {
                     co.done = true;
                 }
@@ -374,18 +372,17 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        internal static bool mouseDown, mouseHeld;
+        internal static bool mouseDown;
 
         public static Vector3 mousePosition { get; internal set; }
 
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 
         internal static void Clear()
         {
             keysDown.Clear();
-            mouseDown = mouseHeld = false;
+            mouseDown = false;
         }
     }
 
@@ -449,7 +446,6 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) { return D.ints.TryGetValue(key, out int v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return D.strings.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return D.ints.ContainsKey(key) || D.strings.ContainsKey(key); }
 
         public static void SetInt(string key, int value)
         {

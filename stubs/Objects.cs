@@ -194,7 +194,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -374,7 +373,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider { public Vector3 size = Vector3.one; }
 
-    public class SphereCollider : Collider { public float radius = 0.5f; }
+    public class SphereCollider : Collider { }
 
     public class ParticleSystem : Component
     {
@@ -432,14 +431,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
     }
 
     // Pixels are kept with y = 0 at the bottom, as in Unity.

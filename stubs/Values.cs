@@ -14,10 +14,7 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y);
-
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -47,8 +44,6 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -72,7 +67,6 @@ namespace UnityEngine
 
         public static Color white => new Color(1, 1, 1, 1);
         public static Color black => new Color(0, 0, 0, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
 
         public static bool operator ==(Color p, Color q) { return p.Equals(q); }
         public static bool operator !=(Color p, Color q) { return !p.Equals(q); }
@@ -110,21 +104,14 @@ namespace UnityEngine
 
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
-        public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
         public static float Sin(float f) { return MathF.Sin(f); }
         public static float Cos(float f) { return MathF.Cos(f); }
-        public static float Sqrt(float f) { return MathF.Sqrt(f); }
         // Halves go to the even number, as Unity's do.
         public static float Round(float f) { return MathF.Round(f); }
         public static int RoundToInt(float f) { return (int)MathF.Round(f); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float Repeat(float t, float length) { return Clamp(t - MathF.Floor(t / length) * length, 0, length); }
     }
 
     public static class Random
@@ -165,7 +152,6 @@ namespace UnityEngine
         Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Mouse0 = 323,
     }
 
     [AttributeUsage(AttributeTargets.Field)]
