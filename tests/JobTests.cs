@@ -16,7 +16,7 @@ public class JobTests
         Game game = launch(firstLaunch: true);
         Assert.Equal(Game.States.help, Game.state);
         Assert.Equal(16, tiles().Length);
-        Assert.Equal(new[] { 5000, 3000, 2000, 1000, 500 }, Enumerable.Range(1, 5).Select(i => PlayerPrefs.GetInt("score" + i)));
+        Assert.Equal(new[] { 5000, 3000, 2000, 1000, 500 }, ranking());
 
         PlayerPrefs.SetInt("best", 1234);
         PlayerPrefs.SetInt("theme", 1);
@@ -135,10 +135,8 @@ public class JobTests
     public void GameOverOffersAContinueThenEndsAndSavesTheScore()
     {
         Game game = play();
-        lay(stack(11));
         game.setPassNo(2500);
-        tap(1, 0);
-        Engine.Run(3.5f);
+        toContinueOffer();
         Assert.NotNull(GameObject.Find("noContinus"));
         // Nobody answers: the count runs out and the game ends.
         Engine.Run(5.5f);
@@ -151,16 +149,14 @@ public class JobTests
         Assert.Equal("2501", text("best"));
         Assert.Equal("great", text("rate"));
         Assert.Equal(2501, PlayerPrefs.GetInt("best"));
-        Assert.Equal(new[] { 5000, 3000, 2501, 2000, 1000 }, Enumerable.Range(1, 5).Select(i => PlayerPrefs.GetInt("score" + i)));
+        Assert.Equal(new[] { 5000, 3000, 2501, 2000, 1000 }, ranking());
     }
 
     [Fact]
     public void WatchingTheVideoShowsAQuoteAndPlayGoesOn()
     {
         Game game = play();
-        lay(stack(11));
-        tap(1, 0);
-        Engine.Run(3.5f);
+        toContinueOffer();
         tap("rec");
         Engine.Run(2.5f);
         Assert.Equal("Every line you clear makes room for the next one.", game.cav.Find("pauseMask/Text").GetComponent<UnityEngine.UI.Text>().text);
@@ -175,9 +171,7 @@ public class JobTests
     static Game toEndMenu(Game game = null)
     {
         game = game ?? play();
-        lay(stack(11));
-        tap(1, 0);
-        Engine.Run(3.5f);
+        toContinueOffer();
         tap("noContinus");
         Engine.Run(3f);
         Assert.Equal(Game.States.end, Game.state);
@@ -199,9 +193,7 @@ public class JobTests
         Assert.Equal("0", game.passNo_label.text);
         Assert.False(game.endBc.activeSelf);
 
-        lay(stack(11));
-        tap(1, 0);
-        Engine.Run(3.5f);
+        toContinueOffer();
         tap("noContinus");
         Engine.Run(3f);
         Assert.Equal(redo, GameObject.Find("redo").transform.position);

@@ -83,7 +83,7 @@ public class RuleTests
         game.setPassNo(3000);
         game.saveBest();
         Assert.Equal(3, game.rankNo);
-        Assert.Equal(new[] { 5000, 3000, 3000, 2000, 1000 }, Enumerable.Range(1, 5).Select(i => PlayerPrefs.GetInt("score" + i)));
+        Assert.Equal(new[] { 5000, 3000, 3000, 2000, 1000 }, ranking());
         Assert.Equal(3000, PlayerPrefs.GetInt("best"));
         game.setPassNo(900);
         game.saveBest();

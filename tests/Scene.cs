@@ -124,6 +124,21 @@ static class Scene
         return Enumerable.Range(0, n).Select(i => i % 2 == 0 ? "-|-|" : "|-|-").ToArray();
     }
 
+    /// <summary>
+    /// Stacks the board up to the end line and taps: the game offers its continue.
+    /// </summary>
+    public static void toContinueOffer()
+    {
+        lay(stack(11));
+        tap(1, 0);
+        Engine.Run(3.5f);
+    }
+
+    public static int[] ranking()
+    {
+        return Enumerable.Range(1, 5).Select(i => PlayerPrefs.GetInt("score" + i)).ToArray();
+    }
+
     public static Prop prop(int i)
     {
         return Game.instance.props.GetChild(i).GetComponent<Prop>();
