@@ -22,8 +22,8 @@ while ((line = Console.ReadLine()) != null)
     {
         case "quit":
             return;
-        case "tap" when w.Length == 3:
-            Tile tile = tiles().FirstOrDefault(t => t.ptId == new Vector2(int.Parse(w[1]), int.Parse(w[2])));
+        case "tap" when w.Length == 3 && int.TryParse(w[1], out int c) && int.TryParse(w[2], out int r):
+            Tile tile = tiles().FirstOrDefault(t => t.ptId == new Vector2(c, r));
             if (tile == null)
             {
                 Console.WriteLine("no tile there");
@@ -31,7 +31,7 @@ while ((line = Console.ReadLine()) != null)
             }
             touch(tile.transform);
             break;
-        case "tap":
+        case "tap" when w.Length == 2:
             GameObject obj = GameObject.Find(w[1]);
             if (obj == null)
             {
@@ -40,13 +40,13 @@ while ((line = Console.ReadLine()) != null)
             }
             touch(obj.transform);
             break;
-        case "key":
-            Engine.Press(Enum.Parse<KeyCode>(w[1], true));
+        case "key" when w.Length == 2 && Enum.TryParse(w[1], true, out KeyCode key):
+            Engine.Press(key);
             break;
-        case "wait":
-            Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
+        case "wait" when w.Length == 2 && float.TryParse(w[1], CultureInfo.InvariantCulture, out float seconds):
+            Engine.Run(seconds);
             break;
-        case "send":
+        case "send" when w.Length > 2 && GameObject.Find(w[1]) != null:
             object arg = null;
             if (w.Length > 3)
             {
@@ -99,6 +99,25 @@ static void show()
     }
     string[] names = UnityEngine.Object.FindObjectsOfType<BoxCollider>()
         .Where(b => b.enabled && b.gameObject.tag != "dot" && (InputManager.layerMask & (1 << b.gameObject.layer)) != 0)
-        .Select(b => b.gameObject.name).ToArray();
+        .Select(b => reach(b.transform)).ToArray();
     Console.WriteLine("tap: " + string.Join(", ", names) + (InputManager.isLocked() ? " (locked)" : ""));
+    // What the screen shows: texts on active objects that are not faded out.
+    string[] texts = UnityEngine.Object.FindObjectsOfType<TextMesh>()
+        .Where(t => t.color.a > 0 && (t.GetComponent<Renderer>() == null || t.GetComponent<Renderer>().material.color.a > 0))
+        .Select(t => t.text)
+        .Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.color.a > 0).Select(t => t.text))
+        .Where(t => t != "").ToArray();
+    Console.WriteLine("text: " + string.Join(" | ", texts));
+}
+
+// The shortest path from the object up that "tap NAME" reaches it by. A number alone also names
+// tiles, which come and go, so it gets its parent's name too (props/0).
+static string reach(Transform tr)
+{
+    string path = tr.name;
+    for (Transform p = tr.parent; p != null && (GameObject.Find(path) != tr.gameObject || int.TryParse(path, out _)); p = p.parent)
+    {
+        path = p.name + "/" + path;
+    }
+    return path;
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Resources.Load and the plain prefab format that takes the place of
-// Unity's prefab files (one object a line, children indented two spaces, see DESIGN.md section 3).
+// Unity's prefab files: one object a line, children indented two spaces under their parent, each line
+// `name Component ... key=value key="value with spaces"`, a key being tag, layer, active or a member.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
