@@ -46,13 +46,13 @@ while ((line = Console.ReadLine()) != null)
         case "wait" when w.Length == 2 && float.TryParse(w[1], CultureInfo.InvariantCulture, out float seconds):
             Engine.Run(seconds);
             break;
-        case "send" when w.Length > 2 && GameObject.Find(w[1]) != null:
+        case "send" when w.Length > 2 && GameObject.Find(w[1]) is GameObject target:
             object arg = null;
             if (w.Length > 3)
             {
                 arg = int.TryParse(w[3], out int i) ? i : float.TryParse(w[3], CultureInfo.InvariantCulture, out float f) ? f : w[3];
             }
-            GameObject.Find(w[1]).SendMessage(w[2], arg);
+            target.SendMessage(w[2], arg);
             break;
         default:
             Console.WriteLine("commands: tap NAME | tap C R | key K | wait S | send OBJECT METHOD [ARG] | quit");

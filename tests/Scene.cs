@@ -14,12 +14,17 @@ static class Scene
 {
     public static Game launch(bool firstLaunch = false)
     {
-        Engine.UseDataFolder(Path.Combine(Path.GetTempPath(), "tilegame-tests", Guid.NewGuid().ToString()));
+        freshData();
         if (!firstLaunch)
         {
             PlayerPrefs.SetInt("help", 1);
         }
         return relaunch();
+    }
+
+    public static void freshData()
+    {
+        Engine.UseDataFolder(Path.Combine(Path.GetTempPath(), "tilegame-tests", Guid.NewGuid().ToString()));
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ public class StartTests
     [Fact]
     public void StartShowsTextsListsReachableNamesAndReadsOnAfterAMistypedCommand()
     {
-        Engine.UseDataFolder(Path.Combine(Path.GetTempPath(), "tilegame-tests", Guid.NewGuid().ToString()));
+        Scene.freshData();
         Engine.Reset();
         TextReader input = Console.In;
         TextWriter output = Console.Out;
