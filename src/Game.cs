@@ -1114,6 +1114,7 @@ public class Game : MonoBehaviour
                 if (((Vector2)e.Key).x == id0.x)
                 {
                     GameObject o = e.Value as GameObject;
+                    int n = i++;
                     if (type == 0)
                     {
                         o.transform.Find("line").GetComponent<SpriteRenderer>()
@@ -1124,14 +1125,13 @@ public class Game : MonoBehaviour
                         Vector2 pt0 = o.transform.position;
                         o.transform.DOMoveY(pt0.y - tile_w, t0).OnComplete(() =>
                           {
-                              if (i == 0) Tool.shakeScreen();
+                              if (n == 0) Tool.shakeScreen();
                               o.transform.DOMoveY(pt0.y, 0.5f).SetEase(Ease.OutBounce);
                           });
 
                     }
 
                 }
-                i++;
             }
 
             Vector2 pt1 = point.transform.position;
@@ -3517,10 +3517,16 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// videoAd_type must be set before the video is shown, because this callback reads it
-    /// afterwards. 0 applies color_item's colour and records it, and 1 shows tips.
+    /// afterwards. Only a finished video is rewarded: 0 applies color_item's colour and records
+    /// it, and 1 shows tips; an unfinished one for type 1 ends the game.
     /// </summary>
     void HandleShowResult(UnityEngine.Advertisements.ShowResult result)
     {
+        if (result != UnityEngine.Advertisements.ShowResult.Finished)
+        {
+            if (videoAd_type == 1) end();
+            return;
+        }
         switch (videoAd_type)
         {
             case 0:
@@ -3592,7 +3598,8 @@ public class Game : MonoBehaviour
         OneWaySDK.onOneWaySDKDidFinishEvent += (string placement, string state) =>
        {
            Debug.Log("OneWaySDK Finished placement " + placement + "finish state is :" + state);
-           HandleShowResult(UnityEngine.Advertisements.ShowResult.Finished);
+           HandleShowResult(string.Equals(state, "completed", System.StringComparison.OrdinalIgnoreCase)
+               ? UnityEngine.Advertisements.ShowResult.Finished : UnityEngine.Advertisements.ShowResult.Skipped);
        };
 
         OneWaySDK.init("YOUR_ONEWAY_PUBLISH_ID", "YOUR_ONEWAY_PUBLISH_ID", false);
@@ -4053,6 +4060,7 @@ public class Game : MonoBehaviour
         tex.Compress(false);
 
         System.IO.File.WriteAllBytes(shot_path, imagebytes);
+        Destroy(tex);
         Debug.Log("shot_path=" + shot_path);
 
 
@@ -4069,7 +4077,7 @@ public class Game : MonoBehaviour
     }
 
 
-    void FixedUpdate()
+    void Update()
     {
         if (Input.GetKeyDown(KeyCode.T))
         {

@@ -143,7 +143,7 @@ public class InputManager : MonoBehaviour
 
     /// <summary>
     /// Shares the screenshot once ScreenShot has written it; the game goes on when the share is
-    /// recorded (Game.FixedUpdate).
+    /// recorded (Game.Update).
     /// </summary>
     IEnumerator share(Game game)
     {

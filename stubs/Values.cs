@@ -159,7 +159,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "tilegame");
+        static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "tilegame");
 
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
