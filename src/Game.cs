@@ -129,7 +129,7 @@ public class Game : MonoBehaviour
 
     public bool bestUp;
 
-    public static SystemLanguage lau;
+    public static SystemLanguage language;
 
     public static Color starCol;
 
@@ -204,7 +204,7 @@ public class Game : MonoBehaviour
     private Vector3 initTile_pt;
     private float initTile_ang;
 
-    private bool showContinused;
+    private bool continueShown;
 
     public bool stopTileRec;
 
@@ -232,7 +232,7 @@ public class Game : MonoBehaviour
         {
             PlayerPrefs.DeleteAll();
         }
-        lau = Application.systemLanguage;
+        language = Application.systemLanguage;
         setTheme_col(-1);
         initRankData();
         Camera.main.backgroundColor = bgCol[0];
@@ -359,7 +359,7 @@ public class Game : MonoBehaviour
 
     public bool isChina()
     {
-        if (lau == SystemLanguage.Chinese || lau == SystemLanguage.ChineseSimplified || lau == SystemLanguage.ChineseTraditional)
+        if (language == SystemLanguage.Chinese || language == SystemLanguage.ChineseSimplified || language == SystemLanguage.ChineseTraditional)
         {
             return true;
         }
@@ -536,13 +536,13 @@ public class Game : MonoBehaviour
         endTiles.Clear();
         warnTiles.Clear();
         bestUp = false;
-        showContinused = false;
+        continueShown = false;
     }
 
 
 
 
-    public void continuse()
+    public void continueGame()
     {
         state = States.playing;
         showTiles(0.5f, 1f);
@@ -1017,13 +1017,13 @@ public class Game : MonoBehaviour
         hideTiles(t);
     }
 
-    public float getSaidTime(Transform lau_par, int len = -1)
+    public float getSaidTime(Transform said_par, int len = -1)
     {
         float all_said_time = 0f;
-        if (len == -1) len = lau_par.childCount;
+        if (len == -1) len = said_par.childCount;
         for (int i = 0; i < len; i++)
         {
-            Transform tr = lau_par.GetChild(i);
+            Transform tr = said_par.GetChild(i);
             all_said_time += getSaidTime_single(tr);
         }
         return all_said_time;
@@ -1060,13 +1060,13 @@ public class Game : MonoBehaviour
         return true;
     }
 
-    IEnumerator showSaid_1(Transform lau_par)
+    IEnumerator showSaid_1(Transform said_par)
     {
         int index = 0;
-        int len = lau_par.childCount;
+        int len = said_par.childCount;
         while (index < len)
         {
-            Transform tr = lau_par.GetChild(index);
+            Transform tr = said_par.GetChild(index);
             tr.gameObject.SetActive(true);
             float said_time = getSaidTime_single(tr);
             // Hold time is the total minus both fades, so the next bubble starts just as this one
@@ -1094,7 +1094,7 @@ public class Game : MonoBehaviour
         }
 
 
-        Destroy(lau_par.gameObject);
+        Destroy(said_par.gameObject);
     }
 
     public void flashEndLine(GameObject obj, int type = 0)
@@ -1272,18 +1272,18 @@ public class Game : MonoBehaviour
     /// <summary>
     /// Shows 6 down to 1 at one-second steps, then 0, and declines the offer straight away.
     /// </summary>
-    IEnumerator continusCount()
+    IEnumerator continueCount()
     {
-        int continus_time = 6;
+        int continue_time = 6;
         UnityEngine.UI.Text t = cav.Find("videoMask/icon/Text").GetComponent<UnityEngine.UI.Text>();
 
         while (true)
         {
-            t.text = continus_time.ToString();
-            continus_time -= 1;
-            if (continus_time < 0)
+            t.text = continue_time.ToString();
+            continue_time -= 1;
+            if (continue_time < 0)
             {
-                hideContinus(1);
+                hideContinue(1);
                 yield break;
             }
 
@@ -1291,11 +1291,11 @@ public class Game : MonoBehaviour
         }
     }
 
-    public void hideContinus(int type)
+    public void hideContinue(int type)
     {
-        // Stopping by name only works because showContinus starts this coroutine by its string
+        // Stopping by name only works because showContinue starts this coroutine by its string
         // name.
-        StopCoroutine("continusCount");
+        StopCoroutine("continueCount");
         float t = 0.3f;
         GameObject bc = GameObject.Find("noContinus");
         Transform mask = cav.Find("videoMask");
@@ -1327,7 +1327,7 @@ public class Game : MonoBehaviour
         InputManager.lockScreen(t);
     }
 
-    void showContinus()
+    void showContinue()
     {
         InputManager.setLayerMask("end");
         float t = 0.4f;
@@ -1348,7 +1348,7 @@ public class Game : MonoBehaviour
         Tool.showMaskObj(mask, 5.12f / w0, t);
         mask.DOMoveY(0f, t).SetEase(Ease.OutSine).OnComplete(() =>
         {
-            StartCoroutine("continusCount");
+            StartCoroutine("continueCount");
         });
 
         Ease ease0 = Ease.OutSine;
@@ -1387,10 +1387,10 @@ public class Game : MonoBehaviour
             {
                 // The continue offer comes at most once per game (initData resets the flag), and
                 // only when a Unity Ads video is ready.
-                if (!showContinused && Advertisement.IsReady())
+                if (!continueShown && Advertisement.IsReady())
                 {
-                    showContinused = true;
-                    showContinus();
+                    continueShown = true;
+                    showContinue();
                 }
                 else
                 {
@@ -1905,12 +1905,12 @@ public class Game : MonoBehaviour
 
     public void end_hide()
     {
-        Transform Tiles = tile_par.transform;
-        int len = Tiles.childCount;
+        Transform par = tile_par.transform;
+        int len = par.childCount;
         float t0 = 1f;
         for (int i = 0; i < len; i++)
         {
-            Transform tr = Tiles.GetChild(i);
+            Transform tr = par.GetChild(i);
             int dir = tr.GetComponent<Tile>().type == 0 ? 1 : -1;
             tr.DOScale(new Vector3(0, 0, dir * 360 * 5), 1f).SetEase(Ease.InBack);
             tr.Find("line").GetComponent<SpriteRenderer>()
@@ -2098,7 +2098,7 @@ public class Game : MonoBehaviour
         return 0.25f;
     }
 
-    public float movto(GameObject o, Vector3 pt, float de_time)
+    public float moveTo(GameObject o, Vector3 pt, float de_time)
     {
         o.GetComponent<BoxCollider>().enabled = false;
         o.GetComponent<Tile>().type = -1;
@@ -2119,7 +2119,7 @@ public class Game : MonoBehaviour
     /// Wraps text for display and right-aligns the author below it after a blank line. str must not
     /// be empty, since str[0] is read first.
     /// </summary>
-    string lineStr(string str, string autor_str)
+    string lineStr(string str, string author_str)
     {
         int len = str.Length;
         print("line strLen=" + len);
@@ -2159,7 +2159,7 @@ public class Game : MonoBehaviour
         {
             // For Chinese, lines break after each full-width comma. The author is padded to the
             // longest line, and a negative count adds no padding.
-            inv0 = max_len - (autor_str.Length - 2);
+            inv0 = max_len - (author_str.Length - 2);
             for (int i = 0; i < inv0; i++)
             {
                 str1 += (" ");
@@ -2170,13 +2170,13 @@ public class Game : MonoBehaviour
             // Example: a 40-character text with a 10-character author gives 25 - 10 = 15 spaces of
             // padding.
             int row_len = Mathf.Min(resol, len);
-            inv0 = row_len - autor_str.Length;
+            inv0 = row_len - author_str.Length;
             for (int i = 0; i < inv0; i++)
             {
                 str1 += (" ");
             }
         }
-        str1 += autor_str;
+        str1 += author_str;
         return str1;
 
 
@@ -2185,8 +2185,8 @@ public class Game : MonoBehaviour
     public void showEmoji(bool show = true)
     {
         GameObject say0 = cav.Find("pauseMask/Text").gameObject;
-        GameObject say00 = cav.Find("pauseMask/Text1").gameObject;
-        GameObject[] says = { say0, say00 };
+        GameObject say1 = cav.Find("pauseMask/Text1").gameObject;
+        GameObject[] says = { say0, say1 };
 
         Ease ease = Ease.InOutSine;
         float time = 0.5f;
@@ -2218,13 +2218,13 @@ public class Game : MonoBehaviour
 
         string say_end_str1 = "--" + emoji[no0 * 2 + 1] + "--";
 
-        string[] str3 = { emoji[no0 * 2], say_end_str1 };
+        string[] say_strs = { emoji[no0 * 2], say_end_str1 };
 
         for (int i = 0; i < 2; i++)
         {
             says[i].SetActive(true);
             says[i].GetComponent<UnityEngine.UI.Text>().color = Tool.getColor(recCol[1], 0f);
-            says[i].GetComponent<UnityEngine.UI.Text>().text = str3[i];
+            says[i].GetComponent<UnityEngine.UI.Text>().text = say_strs[i];
             says[i].GetComponent<UnityEngine.UI.Text>().DOFade(1f, time).SetEase(ease);
         }
 
@@ -2264,7 +2264,7 @@ public class Game : MonoBehaviour
         bool noCon = true;
         int nos = 0;
         float up_time = 0f;
-        ArrayList conLists = getConectLists();
+        ArrayList conLists = getConnectLists();
         if (conLists != null)
         {
             noCon = false;
@@ -2755,7 +2755,7 @@ public class Game : MonoBehaviour
         else
         {
             float ln = 12f;
-            Ease ease000 = Ease.OutSine;
+            Ease ease = Ease.OutSine;
             bar.transform
             .DORotate(new Vector3(0, 0, 45f), 0f).SetRelative();
 
@@ -2775,7 +2775,7 @@ public class Game : MonoBehaviour
             // each way.
             int dir = ang == 90f ? 1 : -1;
             bars[1].transform.DOMove(new Vector3(dir * ln, ln, 0.1f), t0)
-            .SetRelative().SetDelay(0.1f).SetEase(ease000).OnComplete(() =>
+            .SetRelative().SetDelay(0.1f).SetEase(ease).OnComplete(() =>
              {
                  Destroy(bars[1]);
              });
@@ -2952,7 +2952,7 @@ public class Game : MonoBehaviour
 
         Tool.tapEffect(obj.transform.position, 0);
 
-        // ptIds must be current before getConectTiles and tilesDown read the table.
+        // ptIds must be current before getConnectTiles and tilesDown read the table.
         flushTable();
         Transform par = tile_par.transform;
         int len = par.childCount;
@@ -2967,13 +2967,13 @@ public class Game : MonoBehaviour
         // below.
         Transform prop = getProp_notOk();
 
-        ArrayList tiles = getConectTiles(obj);
+        ArrayList tiles = getConnectTiles(obj);
 
         int colLen = 1;
 
         int nobj = tiles.Count;
 
-        float scaRat = 0f;
+        float remove_t = 0f;
         int startTid = 1;
         float dis_t = 0f;
         // With more than one tile in the run, the others fly into the tapped tile. A single tile
@@ -2987,10 +2987,10 @@ public class Game : MonoBehaviour
             for (int i = startTid; i < tiles.Count; i++)
             {
                 GameObject o = tiles[i] as GameObject;
-                movto(o, obj.transform.position, dis_t);
+                moveTo(o, obj.transform.position, dis_t);
                 colLen++;
             }
-            scaRat = scaSmall_1(obj, nobj);
+            remove_t = scaSmall_1(obj, nobj);
         }
         else
         {
@@ -3001,14 +3001,14 @@ public class Game : MonoBehaviour
             {
                 minScoreNo = 0;
             }
-            scaRat = scaSmall(obj, minScoreNo, 0.2f);
+            remove_t = scaSmall(obj, minScoreNo, 0.2f);
         }
 
         // getScore is 1 + 2 + ... + n, so a run of 3 scores 6.
         StartCoroutine(score_an(getScore(nobj, 1)));
 
-        tilesDown(scaRat);
-        // The cascade check waits for the fall: scaRat is the removal time and the extra 1 s
+        tilesDown(remove_t);
+        // The cascade check waits for the fall: remove_t is the removal time and the extra 1 s
         // covers the drop.
         delay_do(() =>
         {
@@ -3025,7 +3025,7 @@ public class Game : MonoBehaviour
             {
                 nextPopTile(1);
             }
-        }, 1f + scaRat);
+        }, 1f + remove_t);
     }
 
     void nextLevel()
@@ -3098,7 +3098,7 @@ public class Game : MonoBehaviour
     /// Finds every straight run of four or more: horizontal tiles along rows, then vertical tiles
     /// up columns. Returns null, not an empty list, when there are none, and callers test for null.
     /// </summary>
-    ArrayList getConectLists()
+    ArrayList getConnectLists()
     {
         ArrayList allLs = null;
         int nob = 0;
@@ -3238,7 +3238,7 @@ public class Game : MonoBehaviour
     /// the tile's own axis are appended. Element 0 is always obj. The result is the straight run
     /// through obj, not a flood fill.
     /// </summary>
-    public ArrayList getConectTiles(GameObject obj)
+    public ArrayList getConnectTiles(GameObject obj)
     {
         ArrayList ls = new ArrayList();
 
@@ -3252,12 +3252,12 @@ public class Game : MonoBehaviour
             nob++;
             GameObject o0 = ls[i] as GameObject;
 
-            Vector2 tepId = o0.GetComponent<Tile>().ptId;
+            Vector2 id0 = o0.GetComponent<Tile>().ptId;
 
-            Vector2 up = new Vector2(tepId.x, tepId.y + 1);
-            Vector2 down = new Vector2(tepId.x, tepId.y - 1);
-            Vector2 left = new Vector2(tepId.x - 1, tepId.y);
-            Vector2 right = new Vector2(tepId.x + 1, tepId.y);
+            Vector2 up = new Vector2(id0.x, id0.y + 1);
+            Vector2 down = new Vector2(id0.x, id0.y - 1);
+            Vector2 left = new Vector2(id0.x - 1, id0.y);
+            Vector2 right = new Vector2(id0.x + 1, id0.y);
 
             Vector2[] ps = new Vector2[2];
             // Horizontal tiles (type 0) connect only left and right, and vertical tiles only up
@@ -3289,7 +3289,7 @@ public class Game : MonoBehaviour
         }
         if (nob > 12)
         {
-            PriErr(false, "getConectTiles=" + nob);
+            PriErr(false, "getConnectTiles=" + nob);
         }
 
 
@@ -3390,7 +3390,7 @@ public class Game : MonoBehaviour
             }
             else if (type == 2)
             {
-                continuse();
+                continueGame();
             }
         }, time);
 
@@ -3586,8 +3586,8 @@ public class Game : MonoBehaviour
         {
             return;
         }
-        Admob.Instance().initAdmob(banner_uid, insterId);
-        requestInsterAd();
+        Admob.Instance().initAdmob(banner_uid, interstitialId);
+        requestInterstitialAd();
         OneWaySDK.onOneWaySDKReadyEvent += (string placement) =>
        {
            Debug.Log("OneWaySDK is Ready for placement: " + placement);
@@ -3606,7 +3606,7 @@ public class Game : MonoBehaviour
     }
 
     private string banner_uid = "YOUR_ADMOB_BANNER_ID";
-    private string insterId = "YOUR_ADMOB_INTERSTITIAL_ID";
+    private string interstitialId = "YOUR_ADMOB_INTERSTITIAL_ID";
 
     public void showAd()
     {
@@ -3640,19 +3640,19 @@ public class Game : MonoBehaviour
                 // is requested at once.
                 delay_do(() =>
                 {
-                    requestInsterAd();
+                    requestInterstitialAd();
 
                 }, 5f);
             }
             else
             {
-                requestInsterAd();
+                requestInterstitialAd();
             }
         }
 
     }
 
-    void requestInsterAd()
+    void requestInterstitialAd()
     {
         Admob.Instance().loadInterstitial();
     }
@@ -3917,7 +3917,7 @@ public class Game : MonoBehaviour
     /// </summary>
     string getHelpName(int index)
     {
-        if (lau == SystemLanguage.English)
+        if (language == SystemLanguage.English)
         {
             return "lau" + index + "_e";
         }

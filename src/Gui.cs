@@ -110,6 +110,6 @@ public class Gui : MonoBehaviour
         yield return new WaitForSeconds(t);
         game.showEmoji(false);
         game.cav.Find("pauseMask").gameObject.SetActive(false);
-        game.continuse();
+        game.continueGame();
     }
 }

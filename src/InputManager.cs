@@ -118,10 +118,10 @@ public class InputManager : MonoBehaviour
                 Gui.instance.hideEndInfo(1);
                 break;
             case "rec":
-                game.hideContinus(0);
+                game.hideContinue(0);
                 break;
             case "noContinus":
-                game.hideContinus(1);
+                game.hideContinue(1);
                 break;
             case "buy":
                 game.isBuy = true;

@@ -193,7 +193,7 @@ public class Tool
     }
 
     /// <summary>
-    /// Hides the tiles; Game.continuse shows them again.
+    /// Hides the tiles; Game.continueGame shows them again.
     /// </summary>
     public static void closeAllTile()
     {

@@ -34,8 +34,8 @@ public class RuleTests
     {
         Game game = play();
         lay("-|..", "--|-");
-        Assert.Equal(2, game.getConectTiles(tile(1, 0).gameObject).Count);
-        Assert.Single(game.getConectTiles(tile(2, 1).gameObject));
+        Assert.Equal(2, game.getConnectTiles(tile(1, 0).gameObject).Count);
+        Assert.Single(game.getConnectTiles(tile(2, 1).gameObject));
     }
 
     [Fact]
