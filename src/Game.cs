@@ -269,7 +269,7 @@ public class Game : MonoBehaviour
             }
         }
 
-        Sound.isSounded = PlayerPrefs.GetInt("sound", 1) == 1 ? true : false;
+        Sound.isSounded = PlayerPrefs.GetInt("sound", 1) == 1;
 
         shot_path = Application.persistentDataPath + "/screenShot.png";
         autoRunGame(0, 2f);
@@ -379,7 +379,7 @@ public class Game : MonoBehaviour
     /// </summary>
     private void setUI()
     {
-        float ratio = (float)Screen.height / (float)Screen.width;
+        float ratio = (float)Screen.height / Screen.width;
         Debug.Log("ratio=" + ratio);
         Camera.main.orthographicSize = 12.8f * ratio / 2f;
     }
@@ -639,7 +639,7 @@ public class Game : MonoBehaviour
         // points earned.
         if (bc.localScale.x == 1f)
         {
-            bc.transform
+            bc
                 .DOScaleX(1f + nob * 0.05f, nob * t)
                 .SetEase(Ease.OutSine).OnComplete(() =>
                 {
@@ -1004,8 +1004,8 @@ public class Game : MonoBehaviour
     public void hideTilePar()
     {
         Transform shadow = Tool.loadTrans("point_sd");
-        float sd_w = tilesBc.localScale.x + 0f;
-        float sd_h = tilesBc.localScale.y + 0f;
+        float sd_w = tilesBc.localScale.x;
+        float sd_h = tilesBc.localScale.y;
         shadow.localScale = tilesBc.localScale;
         shadow.position = new Vector2(tilesBc.position.x + sd_w / 2f, tilesBc.position.y + sd_h / 2f);
         shadow.GetComponent<SpriteRenderer>().color = tilesBc.GetComponent<SpriteRenderer>().color;
@@ -1072,7 +1072,6 @@ public class Game : MonoBehaviour
             // Hold time is the total minus both fades, so the next bubble starts just as this one
             // has faded out.
             float keep_time = said_time - 2 * dialogShowTime;
-            Vector2 bc_pt = tr.GetChild(1).localPosition;
 
 
             Transform tex_tr = tr.GetChild(0);
@@ -1080,7 +1079,6 @@ public class Game : MonoBehaviour
             tex_tr.localScale = new Vector2(0.13f, 0.13f);
             tr.GetChild(1).Translate(0f, 0f, -0.2f);
 
-            TextMesh tex = tex_tr.GetComponent<TextMesh>();
 
             foreach (Transform ch in tr)
             {
@@ -1224,8 +1222,6 @@ public class Game : MonoBehaviour
         {
             score.DOScale(-0.02f, 0.5f).SetRelative().SetEase(Ease.OutElastic);
         });
-
-        Transform props = instance.props;
 
         int type = -1;
         for (int i = 0; i < 3; i++)
@@ -1955,7 +1951,6 @@ public class Game : MonoBehaviour
     {
 
 
-        Transform line = tile.transform.Find("line");
 
         float t = 0.25f;
 
@@ -2092,7 +2087,7 @@ public class Game : MonoBehaviour
         }
 
 
-        float t0 = jumpTo(o.transform);
+        jumpTo(o.transform);
 
         // The jump case reports 0.25 s to the caller, not the full jump time.
         return 0.25f;
@@ -2162,7 +2157,7 @@ public class Game : MonoBehaviour
             inv0 = max_len - (author_str.Length - 2);
             for (int i = 0; i < inv0; i++)
             {
-                str1 += (" ");
+                str1 += " ";
             }
         }
         else
@@ -2173,7 +2168,7 @@ public class Game : MonoBehaviour
             inv0 = row_len - author_str.Length;
             for (int i = 0; i < inv0; i++)
             {
-                str1 += (" ");
+                str1 += " ";
             }
         }
         str1 += author_str;
@@ -2511,7 +2506,7 @@ public class Game : MonoBehaviour
             Vector2 bc_sca = new Vector2(ru.x - ld.x + tile_w, ru.y - ld.y + tile_w);
 
 
-            Transform pointMask = instance.cav.Find("pointMask");
+            Transform pointMask = cav.Find("pointMask");
             pointMask.gameObject.SetActive(true);
             pointMask.position = obj.transform.position;
             Transform bc = pointMask.GetChild(0);
@@ -2570,7 +2565,7 @@ public class Game : MonoBehaviour
 
     public void setMode(int t)
     {
-        bool show = t == 0 ? false : true;
+        bool show = t != 0;
         foreach (Transform tr in tile_par.transform)
         {
             tr.GetChild(0).gameObject.SetActive(show);
@@ -2658,7 +2653,7 @@ public class Game : MonoBehaviour
                             });
                         });
                       // Turns 720° per second of duration: 1.5 s gives 1080°.
-                      point512.DORotate(new Vector3(0f, 0f, 1f * 360 * 2 * time), time, RotateMode.LocalAxisAdd).SetEase(ease);
+                      point512.DORotate(new Vector3(0f, 0f, 360 * 2 * time), time, RotateMode.LocalAxisAdd).SetEase(ease);
                       // A run of 4 gives scale 0.7, and each extra tile adds 0.5: 6 tiles give
                       // 1.7.
                       float sca = 0.7f + 0.5f * (len - 4);
@@ -2678,7 +2673,6 @@ public class Game : MonoBehaviour
 
         float ang = obj0.transform.eulerAngles.z;
         Color col = obj0.GetComponent<Tile>().getColor(1f);
-        int _type = obj0.GetComponent<Tile>().type;
         Vector3 mid_pt = new Vector3(0f, 0f, 0f);
         float t0 = 0;
 
@@ -2857,7 +2851,7 @@ public class Game : MonoBehaviour
             .OnComplete(() =>
             {
                 int dir = ang == 90f ? 1 : -1;
-                bars[1].transform.DOMove(new Vector3(dir * dis, dis, 0f), 2.5f * 1f)
+                bars[1].transform.DOMove(new Vector3(dir * dis, dis, 0f), 2.5f)
                  .SetRelative().SetEase(ease1).SetDelay(0.3f)
                 .OnComplete(() =>
                 {
@@ -2969,7 +2963,6 @@ public class Game : MonoBehaviour
 
         ArrayList tiles = getConnectTiles(obj);
 
-        int colLen = 1;
 
         int nobj = tiles.Count;
 
@@ -2988,7 +2981,6 @@ public class Game : MonoBehaviour
             {
                 GameObject o = tiles[i] as GameObject;
                 moveTo(o, obj.transform.position, dis_t);
-                colLen++;
             }
             remove_t = scaSmall_1(obj, nobj);
         }
@@ -3507,7 +3499,7 @@ public class Game : MonoBehaviour
     {
         Tool.closeAllTile();
         Gui.instance.showTipBc();
-        game.delay_do(() =>
+        delay_do(() =>
         {
             Gui.instance.StartCoroutine("showTips_an");
         }, 1f);
@@ -3520,9 +3512,9 @@ public class Game : MonoBehaviour
     /// afterwards. Only a finished video is rewarded: 0 applies color_item's colour and records
     /// it, and 1 shows tips; an unfinished one for type 1 ends the game.
     /// </summary>
-    void HandleShowResult(UnityEngine.Advertisements.ShowResult result)
+    void HandleShowResult(ShowResult result)
     {
-        if (result != UnityEngine.Advertisements.ShowResult.Finished)
+        if (result != ShowResult.Finished)
         {
             if (videoAd_type == 1) end();
             return;
@@ -3565,7 +3557,7 @@ public class Game : MonoBehaviour
         if (Advertisement.IsReady())
         {
             var options = new ShowOptions { resultCallback = HandleShowResult };
-            UnityEngine.Advertisements.Advertisement.Show("rewardedVideo", options);
+            Advertisement.Show("rewardedVideo", options);
         }
         else if (oneWay_ready)
         {
@@ -3598,8 +3590,8 @@ public class Game : MonoBehaviour
         OneWaySDK.onOneWaySDKDidFinishEvent += (string placement, string state) =>
        {
            Debug.Log("OneWaySDK Finished placement " + placement + "finish state is :" + state);
-           HandleShowResult(string.Equals(state, "completed", System.StringComparison.OrdinalIgnoreCase)
-               ? UnityEngine.Advertisements.ShowResult.Finished : UnityEngine.Advertisements.ShowResult.Skipped);
+           HandleShowResult(string.Equals(state, "completed", StringComparison.OrdinalIgnoreCase)
+               ? ShowResult.Finished : ShowResult.Skipped);
        };
 
         OneWaySDK.init("YOUR_ONEWAY_PUBLISH_ID", "YOUR_ONEWAY_PUBLISH_ID", false);
@@ -3896,7 +3888,7 @@ public class Game : MonoBehaviour
     /// </summary>
     public void delay_do(TweenCallback func, float de_time)
     {
-        gameObject.transform
+        transform
                 .DOMoveX(0, de_time)
                 .SetRelative().OnComplete(func);
     }
@@ -3928,7 +3920,7 @@ public class Game : MonoBehaviour
     {
 
 
-        bool show = PlayerPrefs.GetInt("showHelp", 0) == 0 ? true : false;
+        bool show = PlayerPrefs.GetInt("showHelp", 0) == 0;
         if (show)
         {
             PlayerPrefs.SetInt("showHelp", 1);
@@ -4022,7 +4014,7 @@ public class Game : MonoBehaviour
     void conPlay()
     {
         InputManager.instance.hideMyAd("cont");
-        instance.delay_do(() =>
+        delay_do(() =>
          {
              Gui.instance.hideEndInfo(2);
          }, 1.5f);
@@ -4059,7 +4051,7 @@ public class Game : MonoBehaviour
         // change the saved file.
         tex.Compress(false);
 
-        System.IO.File.WriteAllBytes(shot_path, imagebytes);
+        File.WriteAllBytes(shot_path, imagebytes);
         Destroy(tex);
         Debug.Log("shot_path=" + shot_path);
 
